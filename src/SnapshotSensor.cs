@@ -14,7 +14,7 @@ namespace Lordalix
     {
         static void Main(string[] args)
         {
-            Config config = Config.Instance;
+            Lordalix.Config.Config config = Lordalix.Config.Config.Instance;
             config.Items.Add(new ConfigItem("Host", "host", "The host address of the server", true, true));
             config.Items.Add(new ConfigItem("User", "user", "The user to login", true, true));
             config.Items.Add(new ConfigItem("Password", "password", "The password for login", true, true));
