@@ -3,27 +3,26 @@ using Lordalix.Logging;
 using System;
 using System.Globalization;
 
-namespace NetAppUtils
+namespace NetAppUtils;
+
+public class Utils
 {
-    public class Utils
+    public const string ExceptionAuthenticationError = "Login refused: wrong user or password";
+
+    public static Logger CreateLogger(Config config)
     {
-        public const string ExceptionAuthenticationError = "Authentication failed: wrong user or password";
+        return new Logger(config["Debug"]);
+    }
 
-        public static Logger CreateLogger(Config config)
+    public static T Convert<T>(string value, string name)
+    {
+        try
         {
-            return new Logger((string)config["Debug"]);
+            return (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
-
-        public static T Convert<T>(string value, string name)
+        catch (Exception e)
         {
-            try
-            {
-                return (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
-            }
-            catch (Exception e)
-            {
-                throw new FormatException(String.Format("Cannot convert {0}: '{1}'", name, value), e);
-            }
+            throw new FormatException(String.Format("Cannot convert {0}: '{1}'", name, value), e);
         }
     }
 }
