@@ -43,7 +43,7 @@ namespace Lordalix
                 int timeout = config["Timeout"];
                 Logger l = Utils.CreateLogger(config);
 
-                bool enable_http = Convert.ToBoolean(config["https"]);
+                bool enable_https = Convert.ToBoolean(config["https"]);
                 string uuid = null;
 
                 if (config["UUID"] != null) {
