@@ -47,8 +47,7 @@ namespace Lordalix
                 string uuid = null;
 
                 if (config["UUID"] != null) {
-                    string str = config["UUID"];
-                    uuid = str;
+                    uuid = config["UUID"];
                 }
 
                 // Initialize sensor
